@@ -90,7 +90,11 @@ namespace KEd3tievBD
 			g_valueB = valueB;
 
 			// The endpoint values are kept so InicializaServer can open a fresh channel after a
-			// dropped connection.
+			// dropped connection. The previous channel, often dropped by then, is aborted first.
+			if(com != null)
+			{
+				((IClientChannel)com).Abort();
+			}
 			com = new ServiceWrapper<IKEd3tievWCF>(valueA, valueB).Channel;
 		}
 

@@ -15,6 +15,8 @@ namespace KactusDiscovery
 			ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
 			TiposConocidos.Aplicar(factory.Endpoint.Contract);
 			channel = factory.CreateChannel();
+			// La fabrica se libera con su canal, al cerrarlo o abortarlo.
+			((ICommunicationObject)channel).Closed += delegate { factory.Abort(); };
 		}
 
 		public T Channel

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KEd3tievBD;
@@ -193,9 +194,11 @@ namespace KEd3tievBD.Tests
 			object owner = null, parametros = DBNull.Value, datos;
 			string error;
 			servidor.AS_ApplyUpdates("Reconectar", new object[] { "r" }, 0, out errores, ref owner);
+			ICommunicationObject anterior = (ICommunicationObject)typeof(KEd3tiev).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(servidor);
 
 			Reiniciar();
 			Assert.Equal(new object[] { "r" }, Filas(servidor, "Reconectar", -1, ref parametros));
+			Assert.Equal(CommunicationState.Closed, anterior.State);
 			Reiniciar();
 			Assert.Equal(0, servidor.EjecutarSQL(new object[] { "select @a", 9 }, out datos, out error));
 			Assert.Equal(new object[] { 9 }, datos);
