@@ -16,7 +16,7 @@ namespace KEd3tievBD
 	{ 
 		// metodos transaccionales
 
-		void Set_Appserver(string valueA, string valueB);
+		void Set_Appserver(string servidor, string puerto);
 		int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 
 		// metodos no transaccionales
@@ -48,8 +48,8 @@ namespace KEd3tievBD
 		private object g_data_in;
 		private object g_data_out;
 		private string g_Txterror;
-		private string g_valueA;
-		private string g_valueB;
+		private string g_servidor;
+		private string g_puerto;
 
 
 
@@ -68,7 +68,7 @@ namespace KEd3tievBD
 		/// </summary>
 		private void InicializaServer()
 		{
-			Set_Appserver(g_valueA, g_valueB);
+			Set_Appserver(g_servidor, g_puerto);
 
 			// Only a result of 1 counts as a failed login here. ProgramLogin returns 0 when the
 			// connection or a timeout fails, so that case does not throw, and the retried call
@@ -84,10 +84,10 @@ namespace KEd3tievBD
 
 		#region Internal methods
 
-		public void Set_Appserver(string valueA, string valueB)
+		public void Set_Appserver(string servidor, string puerto)
 		{
-			g_valueA = valueA;
-			g_valueB = valueB;
+			g_servidor = servidor;
+			g_puerto = puerto;
 
 			// The endpoint values are kept so InicializaServer can open a fresh channel after a
 			// dropped connection. The previous channel, often dropped by then, is aborted first.
@@ -95,7 +95,7 @@ namespace KEd3tievBD
 			{
 				((IClientChannel)com).Abort();
 			}
-			com = new ServiceWrapper<IKEd3tievWCF>(valueA, valueB).Channel;
+			com = new ServiceWrapper<IKEd3tievWCF>(servidor, puerto).Channel;
 		}
 
 
