@@ -386,9 +386,8 @@ namespace KEd3tievBD
 
 				// The input must be an object[]. Any other type ends in the last catch block as a
 				// COMException.
-				object[] data    = (object[])p_data_in;
 				object[] data2;
-				int resultado    = com.ProgramLogin(data, out data2, out p_txtError);
+				int resultado    = com.ProgramLogin((object[])p_data_in, out data2, out p_txtError);
 				p_data_out       = data2;
 
 				return resultado;
@@ -509,10 +508,8 @@ namespace KEd3tievBD
 		{
 			try
 			{
-				object[] pArrPrograma_aux = (object[])pArrPrograma;
-
 				object[] data;
-				com.BuscarPathProgramaArreglo(pArrPrograma_aux, pStParams, pStTipUsua, pStCodUsua, out data);
+				com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out data);
 				pDataOUT = data;
 			}
 			catch(FaultException ex)
@@ -537,10 +534,7 @@ namespace KEd3tievBD
 		{
 			try
 			{
-				object[] data     = (object[])pDataIN;
-				int resultado = com.GenerarRMT(data);
-
-				return resultado;
+				return com.GenerarRMT((object[])pDataIN);
 			}
 			catch(FaultException ex)
 			{
@@ -564,8 +558,7 @@ namespace KEd3tievBD
 		{
 			try
 			{
-				object[] data    = (object[])pDataIN;
-				com.AsignaEmpresa(data);
+				com.AsignaEmpresa((object[])pDataIN);
 			}
 			catch(FaultException ex)
 			{
@@ -589,9 +582,8 @@ namespace KEd3tievBD
 		{
 			try
 			{
-				object[] data = (object[])pDataIN;
 				object[] data2;
-				int resultado = com.EjecutarSQL(data, out data2, out pStError);
+				int resultado = com.EjecutarSQL((object[])pDataIN, out data2, out pStError);
 				pDataOUT      = data2;
 
 				return resultado;
@@ -603,9 +595,8 @@ namespace KEd3tievBD
 			catch(CommunicationException ex)
 			{
 				this.InicializaServer();
-				object[] data_aux = (object[])pDataIN;
 				object[] data2_aux;
-				int resultado_aux = com.EjecutarSQL(data_aux, out data2_aux, out pStError);
+				int resultado_aux = com.EjecutarSQL((object[])pDataIN, out data2_aux, out pStError);
 				pDataOUT          = data2_aux;
 
 				return resultado_aux;
@@ -614,9 +605,8 @@ namespace KEd3tievBD
 			catch(TimeoutException ex)
 			{
 				this.InicializaServer();
-				object[] data_aux = (object[])pDataIN;
 				object[] data2_aux;
-				int resultado_aux = com.EjecutarSQL(data_aux, out data2_aux, out pStError);
+				int resultado_aux = com.EjecutarSQL((object[])pDataIN, out data2_aux, out pStError);
 				pDataOUT          = data2_aux;
 
 				return resultado_aux;
